@@ -46,31 +46,32 @@ namespace Belledex
             // during those calls would call AddToQueue.
             _queue = new TrackerManagerQueue();
             _sdk = UnityEngine.Object.FindObjectOfType<BelledexSDK>();
+            _nativeCallbacks.Clear();
 
             // One function pointer per callback, gathered in a single struct that is handed to
             // both bridges.
             CSharpFunctions cSharpFunctions = new CSharpFunctions()
             {
-                DebugLogError = Marshal.GetFunctionPointerForDelegate(new NativeToManagedCallback_DebugLogError(DebugLogError)),
-                TargetCollectionResourceFailed = Marshal.GetFunctionPointerForDelegate(new NativeToManagedCallback_TargetCollectionResourceFailed(TargetCollectionResourceFailed)),
-                TargetCollectionResourceInitialized = Marshal.GetFunctionPointerForDelegate(new NativeToManagedCallback_TargetCollectionResourceInitialized(TargetCollectionResourceInitialized)),
-                CloudRecognitionServiceFailed = Marshal.GetFunctionPointerForDelegate(new NativeToManagedCallback_CloudRecognitionServiceFailed(CloudRecognitionServiceFailed)),
-                CloudRecognitionServiceInitialized = Marshal.GetFunctionPointerForDelegate(new NativeToManagedCallback_CloudRecognitionServiceInitialized(CloudRecognitionServiceInitialized)),
-                CloudRecognitionServiceResponseInterruption = Marshal.GetFunctionPointerForDelegate(new NativeToManagedCallback_CloudRecognitionServiceResponseInterruption(CloudRecognitionServiceResponseInterruption)),
-                CloudRecognitionServiceResponseSuccessful = Marshal.GetFunctionPointerForDelegate(new NativeToManagedCallback_CloudRecognitionServiceResponseSuccessful(CloudRecognitionServiceResponseSuccessful)),
-                CloudRecognitionServiceResponseFailed = Marshal.GetFunctionPointerForDelegate(new NativeToManagedCallback_CloudRecognitionServiceResponseFailed(CloudRecognitionServiceResponseFailed)),
-                TrackerInitializationError = Marshal.GetFunctionPointerForDelegate(new NativeToManagedCallback_TrackerInitializationError(TrackerInitializationError)),
-                ImageTrackerFinishedLoading = Marshal.GetFunctionPointerForDelegate(new NativeToManagedCallback_ImageTrackerFinishedLoading(ImageTrackerFinishedLoading)),
-                ErrorLoadingImageTracker = Marshal.GetFunctionPointerForDelegate(new NativeToManagedCallback_ErrorLoadingImageTracker(ErrorLoadingImageTracker)),
-                ObjectTrackerFinishedLoading = Marshal.GetFunctionPointerForDelegate(new NativeToManagedCallback_ObjectTrackerFinishedLoading(ObjectTrackerFinishedLoading)),
-                ErrorLoadingObjectTracker = Marshal.GetFunctionPointerForDelegate(new NativeToManagedCallback_ErrorLoadingObjectTracker(ErrorLoadingObjectTracker)),
-                IsArBridgeSupported = Marshal.GetFunctionPointerForDelegate(new NativeToManagedCallback_IsArBridgeSupported(IsArBridgeSupported)),
-                OnCameraError = Marshal.GetFunctionPointerForDelegate(new NativeToManagedCallback_OnCameraError(OnCameraError)),
-                OnCameraOpened = Marshal.GetFunctionPointerForDelegate(new NativeToManagedCallback_OnCameraOpened(OnCameraOpened)),
-                CameraFrameAvailable = Marshal.GetFunctionPointerForDelegate(new NativeToManagedCallback_CameraFrameAvailable(CameraFrameAvailable)),
-                OnCameraReleased = Marshal.GetFunctionPointerForDelegate(new NativeToManagedCallback_OnCameraReleased(OnCameraReleased)),
-                OnCameraReleaseFailed = Marshal.GetFunctionPointerForDelegate(new NativeToManagedCallback_OnCameraReleaseFailed(OnCameraReleaseFailed)),
-                OnErrorRegisteringPlugin = Marshal.GetFunctionPointerForDelegate(new NativeToManagedCallback_OnErrorRegisteringPlugin(OnErrorRegisteringPlugin))
+                DebugLogError = KeepAlive(new NativeToManagedCallback_DebugLogError(DebugLogError)),
+                TargetCollectionResourceFailed = KeepAlive(new NativeToManagedCallback_TargetCollectionResourceFailed(TargetCollectionResourceFailed)),
+                TargetCollectionResourceInitialized = KeepAlive(new NativeToManagedCallback_TargetCollectionResourceInitialized(TargetCollectionResourceInitialized)),
+                CloudRecognitionServiceFailed = KeepAlive(new NativeToManagedCallback_CloudRecognitionServiceFailed(CloudRecognitionServiceFailed)),
+                CloudRecognitionServiceInitialized = KeepAlive(new NativeToManagedCallback_CloudRecognitionServiceInitialized(CloudRecognitionServiceInitialized)),
+                CloudRecognitionServiceResponseInterruption = KeepAlive(new NativeToManagedCallback_CloudRecognitionServiceResponseInterruption(CloudRecognitionServiceResponseInterruption)),
+                CloudRecognitionServiceResponseSuccessful = KeepAlive(new NativeToManagedCallback_CloudRecognitionServiceResponseSuccessful(CloudRecognitionServiceResponseSuccessful)),
+                CloudRecognitionServiceResponseFailed = KeepAlive(new NativeToManagedCallback_CloudRecognitionServiceResponseFailed(CloudRecognitionServiceResponseFailed)),
+                TrackerInitializationError = KeepAlive(new NativeToManagedCallback_TrackerInitializationError(TrackerInitializationError)),
+                ImageTrackerFinishedLoading = KeepAlive(new NativeToManagedCallback_ImageTrackerFinishedLoading(ImageTrackerFinishedLoading)),
+                ErrorLoadingImageTracker = KeepAlive(new NativeToManagedCallback_ErrorLoadingImageTracker(ErrorLoadingImageTracker)),
+                ObjectTrackerFinishedLoading = KeepAlive(new NativeToManagedCallback_ObjectTrackerFinishedLoading(ObjectTrackerFinishedLoading)),
+                ErrorLoadingObjectTracker = KeepAlive(new NativeToManagedCallback_ErrorLoadingObjectTracker(ErrorLoadingObjectTracker)),
+                IsArBridgeSupported = KeepAlive(new NativeToManagedCallback_IsArBridgeSupported(IsArBridgeSupported)),
+                OnCameraError = KeepAlive(new NativeToManagedCallback_OnCameraError(OnCameraError)),
+                OnCameraOpened = KeepAlive(new NativeToManagedCallback_OnCameraOpened(OnCameraOpened)),
+                CameraFrameAvailable = KeepAlive(new NativeToManagedCallback_CameraFrameAvailable(CameraFrameAvailable)),
+                OnCameraReleased = KeepAlive(new NativeToManagedCallback_OnCameraReleased(OnCameraReleased)),
+                OnCameraReleaseFailed = KeepAlive(new NativeToManagedCallback_OnCameraReleaseFailed(OnCameraReleaseFailed)),
+                OnErrorRegisteringPlugin = KeepAlive(new NativeToManagedCallback_OnErrorRegisteringPlugin(OnErrorRegisteringPlugin))
             };
             GCHandle gCHandle = default(GCHandle);
 
@@ -100,6 +101,18 @@ namespace Belledex
                     gCHandle.Free();
                 }
             }
+        }
+
+        /// <summary>
+        /// Native code keeps the function pointers, so their delegates are kept here; a collected
+        /// delegate would leave native code calling freed memory.
+        /// </summary>
+        private static readonly List<Delegate> _nativeCallbacks = new List<Delegate>();
+
+        private static IntPtr KeepAlive(Delegate callback)
+        {
+            _nativeCallbacks.Add(callback);
+            return Marshal.GetFunctionPointerForDelegate(callback);
         }
 
         private void AddToQueue(Action job)

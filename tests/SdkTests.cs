@@ -1,0 +1,39 @@
+using System.Collections.Generic;
+using Belledex;
+using UnityEngine;
+using Xunit;
+
+namespace Belledex.Tests
+{
+    public class SdkTests
+    {
+        [Fact]
+        public void BridgeFactoryBuildsTheAndroidBridgesByNameAndNothingForAnUnknownName()
+        {
+            Assert.IsType<AndroidSyteTec>(BridgeFactory.ConstructSyteTec("Android"));
+            Assert.IsType<AndroidPlatformBridge>(BridgeFactory.ConstructPlatformBridge("Android"));
+            Assert.Null(BridgeFactory.ConstructSyteTec("Toaster"));
+            Assert.Null(BridgeFactory.ConstructPlatformBridge("Toaster"));
+        }
+
+        [Fact]
+        public void StartsWithTheCameraOpenAndTargetsLoadedAndStopsCleanly()
+        {
+            using var stage = new Stage("target poster 1 9 " + Stage.Pose(0, 0, 1));
+            string collection = Stage.Asset("start.txt", "image poster 0.4 1 1.4\n");
+            var events = new List<string>();
+            stage.StartSdk(sdk => sdk.DeviceCamera.OnCameraOpened.AddListener(() => events.Add("camera opened")));
+            ImageTracker tracker = stage.AddTracker<ImageTracker>(t => t.TargetCollectionResource = new TargetCollectionResource { TargetPath = collection });
+            tracker.OnTargetsLoaded.AddListener(() => events.Add("targets loaded"));
+
+            Stage.Frames(2);
+            Assert.Equal(new[] { "camera opened", "targets loaded" }, events);
+            Assert.Single(BelledexSDK.SyteTec.GetImageTargets());
+            Assert.False(string.IsNullOrEmpty(BelledexSDK.BuildVersion));
+
+            UnityEngine.Object.Destroy(stage.Sdk.gameObject);
+            Assert.Empty(BelledexSDK.SyteTec.GetImageTargets());
+            Assert.Empty(stage.Errors);
+        }
+    }
+}

@@ -35,5 +35,30 @@ namespace Belledex.Tests
             Assert.Empty(BelledexSDK.SyteTec.GetImageTargets());
             Assert.Empty(stage.Errors);
         }
+    
+        [Fact]
+        public void TheArCameraFollowsTheViewMatrixOnlyWhileTheSdkDrivesTheCameraPose()
+        {
+            using var stage = new Stage("view 1 0 0 0  0 1 0 0  0 0 1 0  1 2 3 1");
+            stage.StartSdk();
+            Stage.Frames(1);
+            Assert.Equal((1f, 2f, 3f), (stage.ARCamera.transform.position.x, stage.ARCamera.transform.position.y, stage.ARCamera.transform.position.z));
+
+            stage.ARCamera.transform.position = Vector3.zero;
+            stage.Sdk.ArBridge = ArBridge.Disabled;
+            Stage.Frames(1);
+            Assert.Equal(0f, stage.ARCamera.transform.position.magnitude);
+        }
+
+        [Fact]
+        public void TheArBridgeAvailabilityCheckReachesItsEvent()
+        {
+            using var stage = new Stage("arbridge SupportedUpdateRequired");
+            var answers = new List<ArBridgeAvailability>();
+            stage.StartSdk().OnArBridgeAvailabilityChecked.AddListener(answers.Add);
+            stage.Sdk.CheckArBridgeAvailability();
+            Stage.Frames(1);
+            Assert.Equal(new[] { ArBridgeAvailability.SupportedUpdateRequired }, answers);
+        }
     }
 }

@@ -33,6 +33,7 @@ namespace Belledex.Tests
             string path = Path.Combine(Path.GetTempPath(), $"belledex-scene-{Environment.ProcessId}.txt");
             File.WriteAllText(path, scene);
             Assert.Equal(1, StandIn_LoadScene(path));
+            File.Delete(path);
             Application.logMessageReceived += OnLog;
         }
 

@@ -79,13 +79,15 @@ namespace Belledex
         }
 
         /// <summary>
-        /// Leaves the tracker manager; derived trackers destroy their native tracker after calling it.
+        /// Leaves the tracker manager and loses the tracked targets; derived trackers destroy their
+        /// native tracker after calling it.
         /// </summary>
         protected virtual void OnDisable()
         {
             if ( Initialized )
             {
                 _sdk.TrackerManager.DeregisterTracker( this );
+                TrackablesChanged( _sdk.ARCamera.fieldOfView, new HashSet<RecognizedTarget>() );
             }
         }
 

@@ -124,8 +124,8 @@ namespace UnityEngine
 
         internal override void OnDestroyObject()
         {
-            foreach (var child in transform.Children.ToList()) DestroyImmediate(child.gameObject);
             foreach (var component in Components.ToList()) DestroyImmediate(component);
+            foreach (var child in transform.Children.ToList()) DestroyImmediate(child.gameObject);
             transform.SetParent(null);
         }
     }

@@ -106,7 +106,7 @@ namespace Belledex.Tests
     /// <summary>Forwards each call to the real bridge and records it, by method name.</summary>
     public class Recorder<T> : DispatchProxy where T : class
     {
-        private T _inner;
+        public T Inner { get; private set; }
 
         public readonly List<(string Name, object[] Args)> Calls = new List<(string, object[])>();
 
@@ -114,7 +114,7 @@ namespace Belledex.Tests
         {
             T proxy = Create<T, Recorder<T>>();
             var recorder = (Recorder<T>)(object)proxy;
-            recorder._inner = inner;
+            recorder.Inner = inner;
             return (proxy, recorder);
         }
 
@@ -125,7 +125,7 @@ namespace Belledex.Tests
             Calls.Add((targetMethod.Name, args));
             try
             {
-                return targetMethod.Invoke(_inner, args);
+                return targetMethod.Invoke(Inner, args);
             }
             catch (TargetInvocationException e)
             {

@@ -76,17 +76,9 @@ namespace Belledex.Tests
             stage.StartSdk();
             ObjectTracker tracker = Tracker(stage);
             Stage.Frames(1);
-            var (proxy, recorder) = Recorder<ISyteTec>.Wrap(BelledexSDK.SyteTec);
-            BelledexSDK.SyteTec = proxy;
-            try
-            {
-                tracker.ChangeRecognitionType("chair", ObjectTrackerRecognitionType.Alignment);
-                tracker.UpdateAlignmentPose(Matrix4x4.TRS(new Vector3(1, 2, 3), Quaternion.identity, Vector3.one));
-            }
-            finally
-            {
-                BelledexSDK.SyteTec = recorder.Inner;
-            }
+            var recorder = Stage.RecordSyteTec();
+            tracker.ChangeRecognitionType("chair", ObjectTrackerRecognitionType.Alignment);
+            tracker.UpdateAlignmentPose(Matrix4x4.TRS(new Vector3(1, 2, 3), Quaternion.identity, Vector3.one));
 
             Assert.Equal(new object[] { tracker.TrackerId, "chair", ObjectTrackerRecognitionType.Alignment }, recorder.Of("ChangeRecognitionType")[0]);
             var pose = (Matrix)recorder.Of("UpdateAlignmentPose")[0][1];

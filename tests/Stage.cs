@@ -88,6 +88,21 @@ namespace Belledex.Tests
             return tracker;
         }
 
+        /// <summary>Puts a recorder between the SDK and its platform bridge.</summary>
+        public static Recorder<IPlatformBridge> RecordPlatformBridge()
+        {
+            var (proxy, recorder) = Recorder<IPlatformBridge>.Wrap(BelledexSDK.PlatformBridge);
+            BelledexSDK.PlatformBridge = proxy;
+            return recorder;
+        }
+
+        public static Recorder<ISyteTec> RecordSyteTec()
+        {
+            var (proxy, recorder) = Recorder<ISyteTec>.Wrap(BelledexSDK.SyteTec);
+            BelledexSDK.SyteTec = proxy;
+            return recorder;
+        }
+
         public static void Frames(int count)
         {
             for (int i = 0; i < count; i++) Host.RunFrame();

@@ -17,31 +17,29 @@ namespace Belledex
         {
             BelledexSDK.PlatformBridge.OnPreRender();
 
+            Texture background = BelledexSDK.PlatformBridge.GetRenderTexture();
+            if ( background != null )
+            {
+                GL.PushMatrix();
+                BelledexSDK sdk = FindObjectOfType<BelledexSDK>();
+                if ( sdk != null && sdk.LivePreview != null )
+                {
+                    sdk.LivePreview.SetGL();
+                }
+                else
+                {
+                    GL.LoadPixelMatrix( 0, 1, 0, 1 );
+                }
+                Graphics.DrawTexture( new Rect( 0, 0, 1, 1 ), background );
+                GL.PopMatrix();
+            }
+
             Camera arCamera = GetComponent<Camera>();
             arCamera.ResetProjectionMatrix();
             if ( FlipHorizontal )
             {
                 arCamera.projectionMatrix = arCamera.projectionMatrix * Matrix4x4.Scale( new Vector3( -1, 1, 1 ) );
             }
-
-            Texture background = BelledexSDK.PlatformBridge.GetRenderTexture();
-            if ( background == null )
-            {
-                return;
-            }
-
-            GL.PushMatrix();
-            BelledexSDK sdk = FindObjectOfType<BelledexSDK>();
-            if ( sdk != null && sdk.LivePreview != null )
-            {
-                sdk.LivePreview.SetGL();
-            }
-            else
-            {
-                GL.LoadPixelMatrix( 0, 1, 0, 1 );
-            }
-            Graphics.DrawTexture( new Rect( 0, 0, 1, 1 ), background );
-            GL.PopMatrix();
         }
     }
 }

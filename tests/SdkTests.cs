@@ -60,5 +60,23 @@ namespace Belledex.Tests
             Stage.Frames(1);
             Assert.Equal(new[] { ArBridgeAvailability.SupportedUpdateRequired }, answers);
         }
+    
+        [Fact]
+        public void ATrackerMadeWhileTheNativeSdkIsStoppedReportsAnInitializationError()
+        {
+            using var stage = new Stage();
+            stage.StartSdk();
+            var errors = new List<string>();
+            ImageTracker tracker = stage.AddTracker<ImageTracker>(t => t.TargetCollectionResource = new TargetCollectionResource { TargetPath = Stage.Asset("none.txt", "") });
+            tracker.OnInitializationError.AddListener(e => errors.Add(e.Message));
+            Stage.Frames(1);
+
+            BelledexSDK.SyteTec.StopBelledexNativeSDK();
+            tracker.enabled = false;
+            tracker.enabled = true;
+            Stage.Frames(1);
+            Assert.Equal(new[] { "The SDK is not running" }, errors);
+            Assert.Contains(stage.Errors, e => e.StartsWith("Tracker Initialization Error"));
+        }
     }
 }

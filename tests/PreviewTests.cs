@@ -56,7 +56,7 @@ namespace Belledex.Tests
                 Vector3 v = vertices[i];
                 bool top = i % 2 == 1;
                 Assert.Equal(top ? 6f : -6f, v.y, 4);
-                Assert.Equal(top ? 2f : 3f, Mathf.Sqrt(v.x * v.x + v.z * v.z), 4);
+                Assert.Equal(top ? 2f : 3f, (float)System.Math.Sqrt(v.x * v.x + v.z * v.z), 4);
                 Assert.Equal((float)(i / 2) / (vertices.Length / 2 - 1), cylinder.TextureCoordinates[i].x, 4);
             }
             Assert.Equal(vertices.Length - 2, cylinder.Triangles.Length / 3);

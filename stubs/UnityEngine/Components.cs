@@ -10,10 +10,7 @@ namespace UnityEngine
 
         public Vector3 position { get; set; } = Vector3.zero;
         public Quaternion rotation { get; set; } = Quaternion.identity;
-        public Vector3 localScale { get; set; } = Vector3.one;
         public Transform parent { get; private set; }
-
-        public Matrix4x4 localToWorldMatrix => Matrix4x4.TRS(position, rotation, localScale);
 
         public void SetParent(Transform newParent)
         {

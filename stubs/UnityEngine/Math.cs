@@ -14,10 +14,6 @@ namespace UnityEngine
         public static Vector3 one => new Vector3(1, 1, 1);
         public float magnitude => ToNumerics().Length();
         internal N.Vector3 ToNumerics() => new N.Vector3(x, y, z);
-        internal static Vector3 From(N.Vector3 v) => new Vector3(v.X, v.Y, v.Z);
-        public static Vector3 operator -(Vector3 a, Vector3 b) => From(a.ToNumerics() - b.ToNumerics());
-        public static Vector3 operator +(Vector3 a, Vector3 b) => From(a.ToNumerics() + b.ToNumerics());
-        public static Vector3 operator *(Vector3 a, float d) => From(a.ToNumerics() * d);
         public override string ToString() => $"({x:F2}, {y:F2}, {z:F2})";
     }
 
@@ -33,8 +29,6 @@ namespace UnityEngine
         public static Quaternion Euler(float x, float y, float z) =>
             From(N.Quaternion.CreateFromYawPitchRoll(y * Mathf.Deg2Rad, x * Mathf.Deg2Rad, z * Mathf.Deg2Rad));
 
-        public static Quaternion operator *(Quaternion a, Quaternion b) => From(a.ToNumerics() * b.ToNumerics());
-        public static Vector3 operator *(Quaternion q, Vector3 v) => Vector3.From(N.Vector3.Transform(v.ToNumerics(), q.ToNumerics()));
         public override string ToString() => $"({x:F3}, {y:F3}, {z:F3}, {w:F3})";
     }
 
@@ -46,7 +40,6 @@ namespace UnityEngine
         public float m03, m13, m23, m33;
 
         public static Matrix4x4 identity => From(N.Matrix4x4.Identity);
-        public static Matrix4x4 zero => new Matrix4x4();
 
         /// <summary>Column-major, as Unity indexes: [row + column * 4].</summary>
         public float this[int index]
@@ -71,7 +64,6 @@ namespace UnityEngine
         }
 
         public Matrix4x4 transpose => From(N.Matrix4x4.Transpose(ToNumerics()));
-        public Matrix4x4 inverse => N.Matrix4x4.Invert(ToNumerics(), out var inverted) ? From(inverted) : zero;
 
         public Quaternion rotation
         {
@@ -83,7 +75,6 @@ namespace UnityEngine
         }
 
         public Vector3 GetPosition() => new Vector3(m03, m13, m23);
-        public Vector3 MultiplyPoint3x4(Vector3 point) => Vector3.From(N.Vector3.Transform(point.ToNumerics(), ToNumerics()));
 
         public static Matrix4x4 TRS(Vector3 pos, Quaternion q, Vector3 s) =>
             From(N.Matrix4x4.CreateScale(s.ToNumerics()) * N.Matrix4x4.CreateFromQuaternion(q.ToNumerics()) * N.Matrix4x4.CreateTranslation(pos.ToNumerics()));
@@ -115,9 +106,7 @@ namespace UnityEngine
     {
         public const float PI = (float)Math.PI;
         public const float Deg2Rad = PI / 180f;
-        public const float Rad2Deg = 180f / PI;
         public static float Abs(float f) => Math.Abs(f);
-        public static float Sqrt(float f) => (float)Math.Sqrt(f);
         public static float Sin(float f) => (float)Math.Sin(f);
         public static float Cos(float f) => (float)Math.Cos(f);
         public static bool Approximately(float a, float b) =>
@@ -129,7 +118,6 @@ namespace UnityEngine
         public float r, g, b, a;
         public Color(float r, float g, float b, float a = 1f) { this.r = r; this.g = g; this.b = b; this.a = a; }
         public static Color red => new Color(1, 0, 0);
-        public static Color white => new Color(1, 1, 1);
     }
 
     public struct Color32

@@ -22,7 +22,6 @@ namespace UnityEngine
 
         public string name { get; set; }
         public HideFlags hideFlags { get; set; }
-        public int GetInstanceID() => _instanceId;
 
         /// <summary>Destroys at once; Unity waits for the end of the frame.</summary>
         public static void Destroy(Object obj) => DestroyImmediate(obj);

@@ -115,11 +115,13 @@ var plugin = new FrameCounter();
 sdk.RegisterPlugin(plugin);
 
 sdk.CheckArBridgeAvailability();
-Host.RunFrame();
-cloud.Recognize();
-for (int i = 0; i < 14; i++)
+for (int frame = 1; frame <= 16; frame++)
 {
     Host.RunFrame();
+    if (frame == 11)
+    {
+        cloud.Recognize();
+    }
 }
 Say($"{plugin.Frames} camera frames reached the plugin; device camera zoom {sdk.DeviceCamera.ZoomLevel} of {sdk.DeviceCamera.MaxZoomLevel}");
 sdk.DeregisterPlugin(plugin);

@@ -25,6 +25,8 @@ namespace Belledex.Tests
             stage.StartSdk(sdk => sdk.DeviceCamera.OnCameraOpened.AddListener(() => events.Add("camera opened")));
             ImageTracker tracker = stage.AddTracker<ImageTracker>(t => t.TargetCollectionResource = new TargetCollectionResource { TargetPath = collection });
             tracker.OnTargetsLoaded.AddListener(() => events.Add("targets loaded"));
+            System.GC.Collect();
+            System.GC.WaitForPendingFinalizers();
 
             Stage.Frames(2);
             Assert.Equal(new[] { "camera opened", "targets loaded" }, events);

@@ -41,6 +41,14 @@ namespace Belledex
         internal PluginManager PluginManager { get; private set; }
 
         /// <summary>
+        /// The live preview on the SDK's GameObject, or null.
+        /// </summary>
+        internal LivePreview LivePreview
+        {
+            get { return _livePreview; }
+        }
+
+        /// <summary>
         /// The license key the native SDK is started with.
         /// </summary>
         public string LicenseKey
@@ -156,11 +164,6 @@ namespace Belledex
             PlatformBridge.Stop();
             SyteTec.DestroyBelledexNativeSDK();
             PlatformBridge.DestroyPlatform();
-        }
-
-        internal LivePreview LivePreview
-        {
-            get { return _livePreview; }
         }
 
         /// <summary>

@@ -38,7 +38,7 @@ namespace UnityEngine
 
         public static T FindObjectOfType<T>() where T : Object
         {
-            return Live.OfType<T>().FirstOrDefault(o => !(o is Component c) || c.gameObject != null);
+            return Live.OfType<T>().FirstOrDefault();
         }
 
         static bool IsNull(Object o) => ReferenceEquals(o, null) || o._destroyed;

@@ -121,7 +121,7 @@ namespace Belledex.Tests
     /// <summary>Forwards each call to the real bridge and records it, by method name.</summary>
     public class Recorder<T> : DispatchProxy where T : class
     {
-        public T Inner { get; private set; }
+        private T _inner;
 
         public readonly List<(string Name, object[] Args)> Calls = new List<(string, object[])>();
 
@@ -129,7 +129,7 @@ namespace Belledex.Tests
         {
             T proxy = Create<T, Recorder<T>>();
             var recorder = (Recorder<T>)(object)proxy;
-            recorder.Inner = inner;
+            recorder._inner = inner;
             return (proxy, recorder);
         }
 
@@ -140,7 +140,7 @@ namespace Belledex.Tests
             Calls.Add((targetMethod.Name, args));
             try
             {
-                return targetMethod.Invoke(Inner, args);
+                return targetMethod.Invoke(_inner, args);
             }
             catch (TargetInvocationException e)
             {

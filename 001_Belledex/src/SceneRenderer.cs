@@ -13,6 +13,11 @@ namespace Belledex
         /// </summary>
         internal bool FlipHorizontal { get; set; }
 
+        /// <summary>
+        /// Looked up once, on the first frame that draws a background.
+        /// </summary>
+        private BelledexSDK _sdk;
+
         private void OnPreRender()
         {
             BelledexSDK.PlatformBridge.OnPreRender();
@@ -21,10 +26,13 @@ namespace Belledex
             if ( background != null )
             {
                 GL.PushMatrix();
-                BelledexSDK sdk = FindObjectOfType<BelledexSDK>();
-                if ( sdk != null && sdk.LivePreview != null )
+                if ( _sdk == null )
                 {
-                    sdk.LivePreview.SetGL();
+                    _sdk = FindObjectOfType<BelledexSDK>();
+                }
+                if ( _sdk != null && _sdk.LivePreview != null )
+                {
+                    _sdk.LivePreview.SetGL();
                 }
                 else
                 {

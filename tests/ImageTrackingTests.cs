@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using Belledex;
 using UnityEngine;
 using Xunit;
@@ -58,7 +59,21 @@ namespace Belledex.Tests
         }
 
         [Fact]
-        public void TheMaximumCapsTheTargetsAndPhysicalHeightsReachTheNativeSide()
+        public void TheMaximumCapsTheTargetsAndPhysicalHeightsReachTheNativeSideInAnyCulture()
+        {
+            var culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                CapTargetsAndSetPhysicalHeights();
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
+        }
+
+        private static void CapTargetsAndSetPhysicalHeights()
         {
             string scene = "target poster 1 9 " + Stage.Pose(0, 0, 1) + "\ntarget flyer 1 9 " + Stage.Pose(0, 0, 2) + "\n";
             using var stage = new Stage(scene);

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using Belledex;
 using UnityEngine;
@@ -22,7 +23,7 @@ namespace Belledex.Tests
             ObjectTrackable chair = tracker.GetComponentsInChildren<ObjectTrackable>()[0];
             var events = new List<string>();
             tracker.OnTargetsLoaded.AddListener(() => events.Add("loaded"));
-            chair.OnObjectRecognized.AddListener(t => events.Add($"recognized {t.Name} {t.TargetId} {t.Scale} {t.ModelViewMatrix[13]} at {chair.transform.position}"));
+            chair.OnObjectRecognized.AddListener(t => events.Add(FormattableString.Invariant($"recognized {t.Name} {t.TargetId} {t.Scale} {t.ModelViewMatrix[13]} at {chair.transform.position}")));
             chair.OnObjectLost.AddListener(t => events.Add("lost " + t.Name));
 
             Stage.Frames(4);

@@ -115,7 +115,7 @@ namespace Belledex.Tests
         }
 
         /// <summary>A model view matrix with that translation, as the scene file writes it.</summary>
-        public static string Pose(float x, float y, float z) => $"1 0 0 0  0 1 0 0  0 0 1 0  {x} {y} {z} 1";
+        public static string Pose(float x, float y, float z) => FormattableString.Invariant($"1 0 0 0  0 1 0 0  0 0 1 0  {x} {y} {z} 1");
     }
 
     /// <summary>Forwards each call to the real bridge and records it, by method name.</summary>

@@ -1,6 +1,7 @@
 namespace Belledex
 {
     using System.Collections.Generic;
+    using System.Globalization;
     using System.Text;
     using UnityEngine;
 
@@ -154,8 +155,8 @@ namespace Belledex
                     StringBuilder builder = new StringBuilder();
                     bool isFirst = true;
                     // Flattened to name||height pairs joined by ||. For example, {"a": 0.2, "b":
-                    // 0.3} becomes "a||0.2||b||0.3". Heights are formatted with the current
-                    // culture.
+                    // 0.3} becomes "a||0.2||b||0.3". Heights are formatted with the invariant
+                    // culture, whatever the device's language.
                     foreach ( KeyValuePair<string,float> kvp in PhysicalTargetImageHeights )
                     {
                         if (isFirst)
@@ -168,7 +169,7 @@ namespace Belledex
                         }
                         builder.Append( kvp.Key );
                         builder.Append("||");
-                        builder.Append( kvp.Value );
+                        builder.Append( kvp.Value.ToString( CultureInfo.InvariantCulture ) );
                     }
                     physicalTargetImageHeightParameter = builder.ToString();
                 }

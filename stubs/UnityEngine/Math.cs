@@ -14,7 +14,7 @@ namespace UnityEngine
         public static Vector3 one => new Vector3(1, 1, 1);
         public float magnitude => ToNumerics().Length();
         internal N.Vector3 ToNumerics() => new N.Vector3(x, y, z);
-        public override string ToString() => $"({x:F2}, {y:F2}, {z:F2})";
+        public override string ToString() => FormattableString.Invariant($"({x:F2}, {y:F2}, {z:F2})");
     }
 
     public struct Quaternion
@@ -29,7 +29,7 @@ namespace UnityEngine
         public static Quaternion Euler(float x, float y, float z) =>
             From(N.Quaternion.CreateFromYawPitchRoll(y * Mathf.Deg2Rad, x * Mathf.Deg2Rad, z * Mathf.Deg2Rad));
 
-        public override string ToString() => $"({x:F3}, {y:F3}, {z:F3}, {w:F3})";
+        public override string ToString() => FormattableString.Invariant($"({x:F3}, {y:F3}, {z:F3}, {w:F3})");
     }
 
     public struct Matrix4x4

@@ -19,8 +19,9 @@ namespace Belledex.Tests
             TargetPreviewRenderer flat = trackable.GetComponentsInChildren<TargetPreviewRenderer>()[0];
             Assert.Equal(HideFlags.HideAndDontSave, flat.gameObject.hideFlags);
             Assert.Equal(new Vector3(1, 2, 3), flat.transform.position);
-            Assert.Equal((20f, 5f), (flat.Vertices[3].x - flat.Vertices[0].x, flat.Vertices[3].y));
-            Assert.Same(image, trackable.Preview);
+            Vector3[] quad = flat.GetComponent<MeshFilter>().mesh.vertices;
+            Assert.Equal((20f, 10f), (quad[3].x - quad[0].x, quad[3].y - quad[0].y));
+            Assert.Same(image, flat.GetComponent<MeshRenderer>().material.mainTexture);
 
             trackable.ShowImagePreview(image, 12);
             Assert.Same(flat, trackable.GetComponentsInChildren<TargetPreviewRenderer>()[0]);
@@ -48,18 +49,18 @@ namespace Belledex.Tests
             using var stage = new Stage();
             ImageTrackable trackable = stage.Add("can").AddComponent<ImageTrackable>();
             trackable.ShowCylinderPreview(new Texture2D(4, 4), 12, 2 * Mathf.PI * 3, 2 * Mathf.PI * 2);
-            var cylinder = (TargetCylinderPreviewRenderer)trackable.GetComponentsInChildren<TargetPreviewRenderer>()[0];
+            Mesh mesh = trackable.GetComponentsInChildren<TargetCylinderPreviewRenderer>()[0].GetComponent<MeshFilter>().mesh;
 
-            Vector3[] vertices = cylinder.Vertices;
+            Vector3[] vertices = mesh.vertices;
             for (int i = 0; i < vertices.Length; i++)
             {
                 Vector3 v = vertices[i];
                 bool top = i % 2 == 1;
                 Assert.Equal(top ? 6f : -6f, v.y, 4);
                 Assert.Equal(top ? 2f : 3f, (float)System.Math.Sqrt(v.x * v.x + v.z * v.z), 4);
-                Assert.Equal((float)(i / 2) / (vertices.Length / 2 - 1), cylinder.TextureCoordinates[i].x, 4);
+                Assert.Equal((float)(i / 2) / (vertices.Length / 2 - 1), mesh.uv[i].x, 4);
             }
-            Assert.Equal(vertices.Length - 2, cylinder.Triangles.Length / 3);
+            Assert.Equal(vertices.Length - 2, mesh.triangles.Length / 3);
             Assert.Equal(vertices[0].z, vertices[vertices.Length - 2].z, 4);
         }
     }

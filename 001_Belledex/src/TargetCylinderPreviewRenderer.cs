@@ -10,23 +10,21 @@ namespace Belledex
     {
         private const int Segments = 32;
 
-        private Vector3[] _vertices = new Vector3[ 0 ];
-        private Vector3[] _textureCoordinates = new Vector3[ 0 ];
-        private int[] _triangles = new int[ 0 ];
-
         internal float CircumferenceBase { get; set; }
 
         internal float CircumferenceTop { get; set; }
 
-        internal override Vector3[] Vertices { get { return _vertices; } }
-
-        internal override Vector3[] TextureCoordinates { get { return _textureCoordinates; } }
-
-        internal override int[] Triangles { get { return _triangles; } }
+        /// <summary>
+        /// The side is written by UpdateCylinderMesh, once the circumferences are set as well.
+        /// </summary>
+        protected override void UpdateMesh()
+        {
+        }
 
         /// <summary>
-        /// Builds the side from the current height and circumferences: a ring of vertices at the
-        /// base and one at the top, centred on the trackable, with the image wrapped once around.
+        /// Writes the side from the current height and circumferences into the mesh: a ring of
+        /// vertices at the base and one at the top, centred on the trackable, with the image wrapped
+        /// once around.
         /// </summary>
         internal void UpdateCylinderMesh()
         {
@@ -34,25 +32,29 @@ namespace Belledex
             float radiusBase = CircumferenceBase / ( 2 * Mathf.PI );
             float radiusTop = CircumferenceTop / ( 2 * Mathf.PI );
 
-            _vertices = new Vector3[ ( Segments + 1 ) * 2 ];
-            _textureCoordinates = new Vector3[ _vertices.Length ];
-            _triangles = new int[ Segments * 6 ];
+            Vector3[] vertices = new Vector3[ ( Segments + 1 ) * 2 ];
+            Vector2[] textureCoordinates = new Vector2[ vertices.Length ];
+            int[] triangles = new int[ Segments * 6 ];
 
             for ( int i = 0; i <= Segments; i++ )
             {
                 float u = (float)i / Segments;
                 float angle = u * 2 * Mathf.PI;
-                _vertices[2 * i] = new Vector3( radiusBase * Mathf.Sin( angle ), -halfHeight, radiusBase * Mathf.Cos( angle ) );
-                _vertices[2 * i + 1] = new Vector3( radiusTop * Mathf.Sin( angle ), halfHeight, radiusTop * Mathf.Cos( angle ) );
-                _textureCoordinates[2 * i] = new Vector3( u, 0, 0 );
-                _textureCoordinates[2 * i + 1] = new Vector3( u, 1, 0 );
+                vertices[2 * i] = new Vector3( radiusBase * Mathf.Sin( angle ), -halfHeight, radiusBase * Mathf.Cos( angle ) );
+                vertices[2 * i + 1] = new Vector3( radiusTop * Mathf.Sin( angle ), halfHeight, radiusTop * Mathf.Cos( angle ) );
+                textureCoordinates[2 * i] = new Vector2( u, 0 );
+                textureCoordinates[2 * i + 1] = new Vector2( u, 1 );
 
                 if ( i < Segments )
                 {
                     int[] quad = { 2 * i, 2 * i + 1, 2 * i + 2, 2 * i + 2, 2 * i + 1, 2 * i + 3 };
-                    quad.CopyTo( _triangles, i * 6 );
+                    quad.CopyTo( triangles, i * 6 );
                 }
             }
+
+            Mesh.vertices = vertices;
+            Mesh.uv = textureCoordinates;
+            Mesh.triangles = triangles;
         }
     }
 }

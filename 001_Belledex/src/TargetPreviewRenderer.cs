@@ -4,56 +4,68 @@ namespace Belledex
 
     /// <summary>
     /// Editor preview of a flat image target: the target image on a quad of the target's height,
-    /// its width by the image's aspect, at the trackable.
+    /// its width by the image's aspect, at the trackable. The quad is the mesh of the object's
+    /// MeshFilter, and its MeshRenderer's material shows the image.
     /// </summary>
     public class TargetPreviewRenderer : MonoBehaviour
     {
-        internal Texture2D Preview { get; set; }
+        private Texture2D _preview;
+        private int _imageTargetHeight;
 
-        internal int ImageTargetHeight { get; set; }
-
-        /// <summary>
-        /// Corners of the quad in the trackable's x-y plane, centred on it: bottom left, bottom
-        /// right, top left, top right.
-        /// </summary>
-        internal virtual Vector3[] Vertices
+        internal Texture2D Preview
         {
-            get
+            get { return _preview; }
+            set
             {
-                float height = ImageTargetHeight;
-                float width = Preview != null ? height * Preview.width / Preview.height : height;
-                return new[]
-                {
-                    new Vector3( -width / 2, -height / 2, 0 ), new Vector3( width / 2, -height / 2, 0 ),
-                    new Vector3( -width / 2, height / 2, 0 ), new Vector3( width / 2, height / 2, 0 )
-                };
+                _preview = value;
+                GetComponent<MeshRenderer>().material.mainTexture = value;
+                UpdateMesh();
             }
         }
 
-        /// <summary>
-        /// Texture coordinates of the vertices, u and v in x and y.
-        /// </summary>
-        internal virtual Vector3[] TextureCoordinates
+        internal int ImageTargetHeight
         {
-            get { return new[] { new Vector3( 0, 0, 0 ), new Vector3( 1, 0, 0 ), new Vector3( 0, 1, 0 ), new Vector3( 1, 1, 0 ) }; }
+            get { return _imageTargetHeight; }
+            set
+            {
+                _imageTargetHeight = value;
+                UpdateMesh();
+            }
+        }
+
+        protected Mesh Mesh
+        {
+            get { return GetComponent<MeshFilter>().mesh; }
         }
 
         /// <summary>
-        /// Vertex indices, three a triangle.
+        /// Writes the quad in the trackable's x-y plane, centred on it, into the mesh: corners bottom
+        /// left, bottom right, top left, top right, with the image's texture coordinates.
         /// </summary>
-        internal virtual int[] Triangles
+        protected virtual void UpdateMesh()
         {
-            get { return new[] { 0, 2, 1, 1, 2, 3 }; }
+            float height = ImageTargetHeight;
+            float width = Preview != null ? height * Preview.width / Preview.height : height;
+            Mesh.vertices = new[]
+            {
+                new Vector3( -width / 2, -height / 2, 0 ), new Vector3( width / 2, -height / 2, 0 ),
+                new Vector3( -width / 2, height / 2, 0 ), new Vector3( width / 2, height / 2, 0 )
+            };
+            Mesh.uv = new[] { new Vector2( 0, 0 ), new Vector2( 1, 0 ), new Vector2( 0, 1 ), new Vector2( 1, 1 ) };
+            Mesh.triangles = new[] { 0, 2, 1, 1, 2, 3 };
         }
 
         /// <summary>
-        /// Places the preview at the trackable, as its child.
+        /// Places the preview at the trackable, as its child, with a mesh and an unlit textured
+        /// material to show it.
         /// </summary>
         internal void Initialize( ImageTrackable trackable )
         {
             transform.SetParent( trackable.transform );
             transform.position = trackable.transform.position;
             transform.rotation = trackable.transform.rotation;
+            gameObject.AddComponent<MeshFilter>();
+            gameObject.AddComponent<MeshRenderer>().material = new Material( Shader.Find( "Unlit/Texture" ) );
         }
     }
 }

@@ -1,11 +1,17 @@
-// Stand-in for Unity's Vector3, Quaternion, Matrix4x4, Mathf, Color, Color32 and Rect. Matrix4x4
-// keeps Unity's column-vector convention; the math is handed on to System.Numerics, whose
+// Stand-in for Unity's Vector2, Vector3, Quaternion, Matrix4x4, Mathf, Color, Color32 and Rect.
+// Matrix4x4 keeps Unity's column-vector convention; the math is handed on to System.Numerics, whose
 // row-vector matrices are the transposes of Unity's.
 using System;
 using N = System.Numerics;
 
 namespace UnityEngine
 {
+    public struct Vector2
+    {
+        public float x, y;
+        public Vector2(float x, float y) { this.x = x; this.y = y; }
+    }
+
     public struct Vector3
     {
         public float x, y, z;

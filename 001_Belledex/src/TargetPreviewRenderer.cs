@@ -33,10 +33,7 @@ namespace Belledex
             }
         }
 
-        protected Mesh Mesh
-        {
-            get { return GetComponent<MeshFilter>().mesh; }
-        }
+        protected Mesh Mesh { get; private set; }
 
         /// <summary>
         /// Writes the quad in the trackable's x-y plane, centred on it, into the mesh: corners bottom
@@ -64,7 +61,7 @@ namespace Belledex
             transform.SetParent( trackable.transform );
             transform.position = trackable.transform.position;
             transform.rotation = trackable.transform.rotation;
-            gameObject.AddComponent<MeshFilter>();
+            Mesh = gameObject.AddComponent<MeshFilter>().mesh;
             gameObject.AddComponent<MeshRenderer>().material = new Material( Shader.Find( "Unlit/Texture" ) );
         }
     }

@@ -77,8 +77,9 @@ namespace Belledex.Tests
             Assert.Equal(1, responses);
 
             service.StartContinuousRecognition(0.1);
-            Assert.Equal(new[] { 1.0 }, suggested);
+            Assert.Empty(suggested);
             Stage.Frames(61);
+            Assert.Equal(new[] { 1.0 }, suggested);
             Assert.Equal(3, responses);
 
             service.StopContinuousRecognition();

@@ -340,12 +340,13 @@ namespace Belledex
         [MonoPInvokeCallback(typeof(NativeToManagedCallback_CloudRecognitionServiceResponseInterruption))]
         private static void CloudRecognitionServiceResponseInterruption(long identifier_, double suggestedInterval_)
         {
-            // Not queued: the handler runs inside the native call, on whichever thread native code
-            // called from.
-            if (Instance._registeredCloudRecognitionServices.TryGetValue(identifier_, out var value))
+            Instance.AddToQueue(delegate
             {
-                value.OnInterruption.Invoke(suggestedInterval_);
-            }
+                if (Instance._registeredCloudRecognitionServices.TryGetValue(identifier_, out var value))
+                {
+                    value.OnInterruption.Invoke(suggestedInterval_);
+                }
+            });
         }
 
         [MonoPInvokeCallback(typeof(NativeToManagedCallback_TrackerInitializationError))]

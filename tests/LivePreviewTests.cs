@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Reflection;
 using System.Runtime.InteropServices;
 using Belledex;
 using UnityEngine;
@@ -69,7 +70,7 @@ namespace Belledex.Tests
         }
 
         [Fact]
-        public void AWebCamFeedsFramesMirroringFlipsTheSceneAndAnUnknownNameIsReportedOnce()
+        public void AWebCamFeedsFramesMirroringFlipsTheSceneAModeChangeStopsItAndAnUnknownNameIsReportedOnce()
         {
             Host.WebCamDevices.Add(new WebCamDevice("Back Camera", false));
             Host.WebCamDevices.Add(new WebCamDevice("Front Camera", true));
@@ -84,9 +85,19 @@ namespace Belledex.Tests
             Assert.False(_stage.ARCamera.GetComponent<SceneRenderer>().FlipHorizontal);
             Assert.True(_stage.ARCamera.projectionMatrix.m00 > 0);
 
+            WebCamTexture Feed() => (WebCamTexture)typeof(LivePreview).GetField("_feed", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(_preview);
+            WebCamTexture webCam = Feed();
+            _preview.LivePreviewMode = LivePreviewMode.RemoteCamera;
+            Stage.Frames(1);
+            Assert.False(webCam.isPlaying);
+            _preview.LivePreviewMode = LivePreviewMode.WebCam;
+            Stage.Frames(1);
+            Assert.True(Feed().isPlaying);
+
             _preview.WebCamName = "Side Camera";
             _preview.LivePreviewMode = LivePreviewMode.StaticImage;
             Stage.Frames(1);
+            Assert.False(Feed().isPlaying);
             _preview.LivePreviewMode = LivePreviewMode.WebCam;
             Stage.Frames(2);
             Assert.Single(_stage.Errors, e => e == "Cannot find any webcams named 'Side Camera'!");

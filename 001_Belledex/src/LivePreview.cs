@@ -252,6 +252,8 @@ namespace Belledex
                 // A camera is opened only on the first call or after a mode change.
                 if ( _previousMode.HasValue == false || LivePreviewMode != _previousMode.Value )
                 {
+                    // The previous mode's camera stops before another source is opened.
+                    DestroyLivePreview();
                     switch ( LivePreviewMode )
                     {
                         case LivePreviewMode.StaticImage:
@@ -306,8 +308,10 @@ namespace Belledex
 
                                 if ( !remoteFound )
                                 {
-                                    // Leaving before _previousMode is set makes the next frame
-                                    // search again, until a matching remote camera appears.
+                                    // Clearing _previousMode makes the next frame search again,
+                                    // until a matching remote camera appears, and makes a switch
+                                    // back to the mode before open its stopped camera again.
+                                    _previousMode = null;
                                     return;
                                 }
                                 break;

@@ -120,7 +120,7 @@ namespace Belledex.Tests
         }
 
         [Fact]
-        public void DisablingStopsTrackingEnablingTracksAgainAndDestroyingLeavesTheManager()
+        public void DisablingStopsTrackingEnablingTracksAgainDestroyingLeavesTheManagerAndATrackerDestroyedBeforeItStartsStopsNoOther()
         {
             using var stage = new Stage("target poster 1 20 " + Stage.Pose(0, 0, 1));
             stage.StartSdk();
@@ -131,18 +131,21 @@ namespace Belledex.Tests
             int start = Time.frameCount;
 
             Stage.Frames(1);
+            UnityEngine.Object.Destroy(Tracker(stage, 1, "poster").gameObject);
+            Stage.Frames(1);
+            Assert.Single(events);
             tracker.enabled = false;
             Stage.Frames(1);
             tracker.enabled = true;
             Stage.Frames(1);
             Assert.Equal(2, loaded);
-            Assert.Equal(new[] { $"{start + 1} poster recognized poster", $"{start + 1} poster lost poster", $"{start + 3} poster recognized poster" }, events);
+            Assert.Equal(new[] { $"{start + 1} poster recognized poster", $"{start + 2} poster lost poster", $"{start + 4} poster recognized poster" }, events);
 
             var marshalled = BelledexSDK.SyteTec.GetImageTargets();
             UnityEngine.Object.Destroy(tracker.gameObject);
             Assert.Empty(BelledexSDK.SyteTec.GetImageTargets());
             stage.Sdk.TrackerManager.UpdateTrackables(marshalled, new MarshalObjectTarget[0], 60, BelledexSDK.SyteTec.GetViewMatrix());
-            Assert.Equal($"{start + 3} poster lost poster", Assert.Single(events, e => e.Contains("lost") && !e.StartsWith($"{start + 1} ")));
+            Assert.Equal($"{start + 4} poster lost poster", Assert.Single(events, e => e.Contains("lost") && !e.StartsWith($"{start + 2} ")));
             Assert.Equal(4, events.Count);
         }
 

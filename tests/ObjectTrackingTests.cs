@@ -15,7 +15,7 @@ namespace Belledex.Tests
             }, "chair");
 
         [Fact]
-        public void AnObjectInViewIsRecognizedOnceFollowedAndLost()
+        public void AnObjectInViewIsRecognizedOnceFollowedAndLostEvenWhenATrackerIsDestroyedBeforeItStarts()
         {
             using var stage = new Stage("target chair 2 3 " + Stage.Pose(0, -0.5f, 2));
             stage.StartSdk();
@@ -26,7 +26,9 @@ namespace Belledex.Tests
             chair.OnObjectRecognized.AddListener(t => events.Add(FormattableString.Invariant($"recognized {t.Name} {t.TargetId} {t.Scale} {t.ModelViewMatrix[13]} at {chair.transform.position}")));
             chair.OnObjectLost.AddListener(t => events.Add("lost " + t.Name));
 
-            Stage.Frames(4);
+            Stage.Frames(1);
+            UnityEngine.Object.Destroy(Tracker(stage).gameObject);
+            Stage.Frames(3);
             Assert.Equal(new[] { "loaded", "recognized chair 0 (0.50, 0.90, 0.40) -0.5 at (0.00, -0.50, 2.00)", "lost chair" }, events);
         }
 

@@ -201,9 +201,14 @@ namespace Belledex
         /// </summary>
         protected override void OnDisable()
         {
-            // Each disable destroys the native tracker. The next OnActivate creates a new one from
-            // the current settings.
+            // Each disable of an activated tracker destroys the native tracker. The next OnActivate
+            // creates a new one from the current settings. Before its first activation, the tracker's
+            // id and its source's identifier are still 0, which another tracker's may be.
             base.OnDisable();
+            if ( !IsRegistered )
+            {
+                return;
+            }
 
             TargetSource.OnDisable();
 

@@ -66,6 +66,11 @@ namespace Belledex
         protected override void OnDisable()
         {
             base.OnDisable();
+            // Before it is initialized, the tracker has no native tracker or resource of its own.
+            if ( !Initialized )
+            {
+                return;
+            }
 
             _targetCollectionResource.OnDisable();
 

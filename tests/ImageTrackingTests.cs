@@ -150,6 +150,24 @@ namespace Belledex.Tests
         }
 
         [Fact]
+        public void ARecognitionMayDisableAndEnableAnotherTracker()
+        {
+            using var stage = new Stage("target poster 1 20 " + Stage.Pose(0, 0, 1));
+            stage.StartSdk();
+            ImageTracker first = Tracker(stage, 1, "poster");
+            ImageTracker second = Tracker(stage, 1, "poster");
+            first.GetComponentsInChildren<ImageTrackable>()[0].OnImageRecognized.AddListener(t => second.enabled = !second.enabled);
+            var events = Watch(second);
+            int start = Time.frameCount;
+
+            Stage.Frames(1);
+            first.enabled = false;
+            first.enabled = true;
+            Stage.Frames(3);
+            Assert.Equal(new[] { $"{start + 3} poster recognized poster" }, events);
+        }
+
+        [Fact]
         public void ImageTargetsMeasureTheirDistanceToTheCameraAndToEachOther()
         {
             using var stage = new Stage("target poster 1 9 " + Stage.Pose(3, 0, 4) + "\ntarget flyer 1 9 " + Stage.Pose(0, 0, 4) + "\n");

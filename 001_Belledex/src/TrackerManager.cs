@@ -179,9 +179,14 @@ namespace Belledex
             }
             // Dispatch by runtime type: image trackers get imageTargets, object trackers get
             // objectTargets, and any other tracker is skipped. Every tracker of a kind receives
-            // the whole array.
-            foreach (Tracker value in _trackers.Values)
+            // the whole array. The loop runs over a copy, because the trackables' events may enable
+            // or disable trackers; one that left the manager meanwhile is skipped.
+            foreach (Tracker value in new List<Tracker>(_trackers.Values))
             {
+                if (!_trackers.ContainsKey(value.TrackerId))
+                {
+                    continue;
+                }
                 if (value is ImageTracker imageTracker)
                 {
                     imageTracker.UpdateTargets(imageTargets, fov);

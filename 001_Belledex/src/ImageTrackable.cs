@@ -3,7 +3,7 @@ namespace Belledex
     using UnityEngine;
 
     /// <summary>
-    /// An IR Target (image recognition target) is an <see cref="ITrackable"/> that represents a <see cref="Texture2D"/> which 
+    /// An IR Target (image recognition target) is a <see cref="Trackable"/> that represents a <see cref="Texture2D"/> which 
     /// is recognized and tracked by an <see cref="ImageTracker"/>.
     /// </summary>
     /// <seealso cref="ImageTracker"/>

@@ -6,7 +6,7 @@ namespace Belledex
     using UnityEngine;
 
     /// <summary>
-    /// An IR Tracker (image recognition tracker) is a <see cref="Tracker"/> that tracks <see cref="ITrackable">ITrackables</see>
+    /// An IR Tracker (image recognition tracker) is a <see cref="Tracker"/> that tracks <see cref="Trackable">Trackables</see>
     /// representing 2D images (textures).
     /// </summary>
     public class ImageTracker : Tracker
@@ -50,7 +50,7 @@ namespace Belledex
         }
 
         /// <summary>
-        /// The target collection that holds all the <see cref="ITrackable">ITrackables</see> (in the form of target images) that will be recognized and tracked.
+        /// The target collection that holds all the <see cref="Trackable">Trackables</see> (in the form of target images) that will be recognized and tracked.
         /// </summary>
         public TargetCollectionResource TargetCollectionResource
         {
@@ -240,24 +240,24 @@ namespace Belledex
         {
             _updatedTargets.Clear();
 
-            foreach ( MarshalImageTarget MIT in targets )
+            foreach ( MarshalImageTarget marshalTarget in targets )
             {
-                if ( MIT.TrackerId != TrackerId )
+                if ( marshalTarget.TrackerId != TrackerId )
                 {
                     continue;
                 }
 
                 // check if it is a update or a new target
                 bool isKnownTarget = false;
-                foreach ( RecognizedTarget RE in _recognizedTargets )
+                foreach ( RecognizedTarget recognizedTarget in _recognizedTargets )
                 {
-                    if ( MIT.TargetId == RE.TargetId && string.Equals( MIT.Name, RE.Name ) )
+                    if ( marshalTarget.TargetId == recognizedTarget.TargetId && string.Equals( marshalTarget.Name, recognizedTarget.Name ) )
                     {
                         // new pose
-                        Matrix.CopyMatrix( MIT.ModelViewMatrix, RE.ModelViewMatrix );
+                        Matrix.CopyMatrix( marshalTarget.ModelViewMatrix, recognizedTarget.ModelViewMatrix );
                         // Keeping the same instance means a target that stays recognized is the
                         // same object from frame to frame. Only its matrix is overwritten.
-                        _updatedTargets.Add( RE );
+                        _updatedTargets.Add( recognizedTarget );
                         isKnownTarget = true;
                         break;
                     }
@@ -267,9 +267,9 @@ namespace Belledex
                 if ( !isKnownTarget )
                 {
                     // A new target gets its own 16-element array to receive the model-view matrix.
-                    float [] MVMatrix = new float [ 16 ] ;
-                    Matrix.CopyMatrix( MIT.ModelViewMatrix, MVMatrix );
-                    ImageTarget newTarget = new ImageTarget( MIT.Name, MIT.TargetId, MVMatrix, MIT.TargetScale, MIT.PhysicalTargetHeight, MIT.TargetType, MIT.TargetCircumferenceBase, MIT.TargetCircumferenceTop );
+                    float [] modelViewMatrix = new float [ 16 ] ;
+                    Matrix.CopyMatrix( marshalTarget.ModelViewMatrix, modelViewMatrix );
+                    ImageTarget newTarget = new ImageTarget( marshalTarget.Name, marshalTarget.TargetId, modelViewMatrix, marshalTarget.TargetScale, marshalTarget.PhysicalTargetHeight, marshalTarget.TargetType, marshalTarget.TargetCircumferenceBase, marshalTarget.TargetCircumferenceTop );
                     _updatedTargets.Add( newTarget );
                 }
             }

@@ -177,16 +177,16 @@ namespace Belledex
             }
 
             // determine aspect ratios
-            float screenAspect = (float)Screen.width / (float)Screen.height;
+            float screenAspect = (float)Screen.width / Screen.height;
             float textureAspect;
             // At 90 or 270 degrees the texture is drawn sideways, so width and height swap. For
             // example, 640x480 gives 1.33 at 0 degrees and 0.75 at 90.
             if ( System.Math.Abs( angle ) < 0.01f || System.Math.Abs( angle - 180f ) < 0.01f )
             {
-                textureAspect = (float)CurrentTexture.width / (float)CurrentTexture.height;
+                textureAspect = (float)CurrentTexture.width / CurrentTexture.height;
             } else
             {
-                textureAspect = (float)CurrentTexture.height / (float)CurrentTexture.width;
+                textureAspect = (float)CurrentTexture.height / CurrentTexture.width;
             }
 
             // The larger ratio wins, so the texture covers the screen and the overflow is cropped.
@@ -488,7 +488,7 @@ namespace Belledex
             {
                 // Records which frame the native side is rendering, so the matching stored camera
                 // texture is shown rather than the newest one.
-                _renderFrameIndex = (long)BelledexSDK.SyteTec.GetRenderFrameId();
+                _renderFrameIndex = BelledexSDK.SyteTec.GetRenderFrameId();
                 BelledexSDK.PlatformBridge.UpdateRenderTexture( CurrentRenderTexture );
             }
         }

@@ -4,7 +4,7 @@ namespace Belledex
     using UnityEngine.Events;
 
     /// <summary>
-    /// An Object Target is an <see cref="ITrackable"/> that represents a <see cref="WTO"/> which 
+    /// An Object Target is a <see cref="Trackable"/> that represents a <see cref="WTO"/> which 
     /// is recognized and tracked by an <see cref="ObjectTracker"/>.
     /// </summary>
     /// <seealso cref="ObjectTracker"/>

@@ -73,17 +73,17 @@ namespace Belledex
                 OnCameraReleaseFailed = KeepAlive(new NativeToManagedCallback_OnCameraReleaseFailed(OnCameraReleaseFailed)),
                 OnErrorRegisteringPlugin = KeepAlive(new NativeToManagedCallback_OnErrorRegisteringPlugin(OnErrorRegisteringPlugin))
             };
-            GCHandle gCHandle = default(GCHandle);
+            GCHandle handle = default(GCHandle);
 
             try
             {
                 // Pinned so the struct's address stays fixed while both bridges read it. The
                 // address is valid only until the Free in the finally block, so the bridges can
                 // use it only during these two calls.
-                gCHandle = GCHandle.Alloc(cSharpFunctions, GCHandleType.Pinned);
-                IntPtr addrOfPinnedObject = gCHandle.AddrOfPinnedObject();
-                BelledexSDK.PlatformBridge.InitializeCSharpFunctions(addrOfPinnedObject);
-                BelledexSDK.SyteTec.InitializeCSharpFunctions(addrOfPinnedObject);
+                handle = GCHandle.Alloc(cSharpFunctions, GCHandleType.Pinned);
+                IntPtr cSharpFunctionsPointer = handle.AddrOfPinnedObject();
+                BelledexSDK.PlatformBridge.InitializeCSharpFunctions(cSharpFunctionsPointer);
+                BelledexSDK.SyteTec.InitializeCSharpFunctions(cSharpFunctionsPointer);
             }
             catch (Exception e)
             {
@@ -96,9 +96,9 @@ namespace Belledex
                 // A default GCHandle means Alloc threw before assignment. Calling Free on an
                 // unallocated handle throws InvalidOperationException, which would escape the
                 // finally block.
-                if (gCHandle != default(GCHandle))
+                if (handle != default(GCHandle))
                 {
-                    gCHandle.Free();
+                    handle.Free();
                 }
             }
         }
@@ -167,13 +167,13 @@ namespace Belledex
             // drives the pose.
             if (_sdk.ShouldDriveCameraPose())
             {
-                float[] array = new float[16];
-                Matrix.CopyMatrix(viewMatrix, array);
+                float[] viewMatrixValues = new float[16];
+                Matrix.CopyMatrix(viewMatrix, viewMatrixValues);
                 // The 16 floats are transposed before decomposition. Dropping the transpose swaps
                 // rows and columns and corrupts the recovered position and rotation.
-                Matrix4x4 matrix = Math.CreateTransposeMatrix(array);
+                Matrix4x4 matrix = Math.CreateTransposeMatrix(viewMatrixValues);
                 Math.DecomposeMatrix(ref matrix, out Vector3 position, out Quaternion rotation);
-                Transform transform = this._sdk.ARCamera.transform;
+                Transform transform = _sdk.ARCamera.transform;
                 transform.position = position;
                 transform.rotation = rotation;
             }
@@ -181,17 +181,17 @@ namespace Belledex
             // objectTargets, and any other tracker is skipped. Every tracker of a kind receives
             // the whole array. The loop runs over a copy, because the trackables' events may enable
             // or disable trackers; one that left the manager meanwhile is skipped.
-            foreach (Tracker value in new List<Tracker>(_trackers.Values))
+            foreach (Tracker tracker in new List<Tracker>(_trackers.Values))
             {
-                if (!_trackers.ContainsKey(value.TrackerId))
+                if (!_trackers.ContainsKey(tracker.TrackerId))
                 {
                     continue;
                 }
-                if (value is ImageTracker imageTracker)
+                if (tracker is ImageTracker imageTracker)
                 {
                     imageTracker.UpdateTargets(imageTargets, fov);
                 }
-                else if (value is ObjectTracker objectTracker)
+                else if (tracker is ObjectTracker objectTracker)
                 {
                     objectTracker.UpdateTargets(objectTargets, fov);
                 }
@@ -243,9 +243,9 @@ namespace Belledex
                 Instance.PrintError("Target Collection Resource Failed", error);
                 // Unknown ids are ignored silently here and in the other resource and service
                 // callbacks. The tracker callbacks log them.
-                if (Instance._registeredTargetCollectionResources.TryGetValue(identifier, out var value))
+                if (Instance._registeredTargetCollectionResources.TryGetValue(identifier, out var targetCollectionResource))
                 {
-                    value.OnErrorLoading.Invoke(error);
+                    targetCollectionResource.OnErrorLoading.Invoke(error);
                 }
             });
         }
@@ -255,9 +255,9 @@ namespace Belledex
         {
             Instance.AddToQueue(delegate
             {
-                if (Instance._registeredTargetCollectionResources.TryGetValue(identifier, out var value))
+                if (Instance._registeredTargetCollectionResources.TryGetValue(identifier, out var targetCollectionResource))
                 {
-                    value.OnFinishLoading.Invoke();
+                    targetCollectionResource.OnFinishLoading.Invoke();
                 }
             });
         }
@@ -269,9 +269,9 @@ namespace Belledex
             Instance.AddToQueue(delegate
             {
                 Instance.PrintError("Cloud Recognition Service Failed", error);
-                if (Instance._registeredCloudRecognitionServices.TryGetValue(identifier, out var value))
+                if (Instance._registeredCloudRecognitionServices.TryGetValue(identifier, out var cloudRecognitionService))
                 {
-                    value.OnInitializationError.Invoke(error);
+                    cloudRecognitionService.OnInitializationError.Invoke(error);
                 }
             });
         }
@@ -281,9 +281,9 @@ namespace Belledex
         {
             Instance.AddToQueue(delegate
             {
-                if (Instance._registeredCloudRecognitionServices.TryGetValue(identifier, out var value))
+                if (Instance._registeredCloudRecognitionServices.TryGetValue(identifier, out var cloudRecognitionService))
                 {
-                    value.OnInitialized.Invoke();
+                    cloudRecognitionService.OnInitialized.Invoke();
                 }
             });
         }
@@ -293,7 +293,7 @@ namespace Belledex
         {
             Instance.AddToQueue(delegate
             {
-                if (Instance._registeredCloudRecognitionServices.TryGetValue(identifier, out CloudRecognitionService value2))
+                if (Instance._registeredCloudRecognitionServices.TryGetValue(identifier, out CloudRecognitionService cloudRecognitionService))
                 {
                     // Info holds "name" and "rating", with the rating as text, so 87 becomes "87".
                     // Dictionary accepts null values, so a null name is stored as is.
@@ -309,7 +309,7 @@ namespace Belledex
                         }
                     };
                     // The raw metadata string goes under the single key "metadata".
-                    Dictionary<string, string> metadata2 = new Dictionary<string, string>
+                    Dictionary<string, string> metadataByKey = new Dictionary<string, string>
                     {
                         {
                             "metadata",
@@ -317,13 +317,13 @@ namespace Belledex
                         }
                     };
                     // Any nonzero recognized value maps to true.
-                    CloudRecognitionServiceResponse obj = new CloudRecognitionServiceResponse
+                    CloudRecognitionServiceResponse response = new CloudRecognitionServiceResponse
                     {
                         Recognized = (recognized != 0),
                         Info = info,
-                        Metadata = metadata2
+                        Metadata = metadataByKey
                     };
-                    value2.OnRecognitionResponse.Invoke(obj);
+                    cloudRecognitionService.OnRecognitionResponse.Invoke(response);
                 }
             });
         }
@@ -335,21 +335,21 @@ namespace Belledex
             Instance.AddToQueue(delegate
             {
                 Instance.PrintError("Cloud Recognition Service Response Failed", error);
-                if (Instance._registeredCloudRecognitionServices.TryGetValue(identifier, out var value))
+                if (Instance._registeredCloudRecognitionServices.TryGetValue(identifier, out var cloudRecognitionService))
                 {
-                    value.OnRecognitionError.Invoke(error);
+                    cloudRecognitionService.OnRecognitionError.Invoke(error);
                 }
             });
         }
 
         [MonoPInvokeCallback(typeof(NativeToManagedCallback_CloudRecognitionServiceResponseInterruption))]
-        private static void CloudRecognitionServiceResponseInterruption(long identifier_, double suggestedInterval_)
+        private static void CloudRecognitionServiceResponseInterruption(long identifier, double suggestedInterval)
         {
             Instance.AddToQueue(delegate
             {
-                if (Instance._registeredCloudRecognitionServices.TryGetValue(identifier_, out var value))
+                if (Instance._registeredCloudRecognitionServices.TryGetValue(identifier, out var cloudRecognitionService))
                 {
-                    value.OnInterruption.Invoke(suggestedInterval_);
+                    cloudRecognitionService.OnInterruption.Invoke(suggestedInterval);
                 }
             });
         }
@@ -361,9 +361,9 @@ namespace Belledex
             Instance.AddToQueue(delegate
             {
                 Instance.PrintError("Tracker Initialization Error", error);
-                if (Instance._trackers.TryGetValue(id, out var value))
+                if (Instance._trackers.TryGetValue(id, out var tracker))
                 {
-                    value.OnInitializationError.Invoke(error);
+                    tracker.OnInitializationError.Invoke(error);
                 }
                 else
                 {
@@ -379,9 +379,9 @@ namespace Belledex
         {
             Instance.AddToQueue(delegate
             {
-                if (Instance._trackers.TryGetValue(id, out var value))
+                if (Instance._trackers.TryGetValue(id, out var tracker))
                 {
-                    value.OnTargetsLoadedInternal();
+                    tracker.OnTargetsLoadedInternal();
                 }
                 else
                 {
@@ -399,9 +399,9 @@ namespace Belledex
                 Instance.PrintError("Error Loading Image Tracker", error);
                 // Unlike the other tracker callbacks, id arrives as int here and widens to long
                 // for the lookup.
-                if (Instance._trackers.TryGetValue(id, out var value))
+                if (Instance._trackers.TryGetValue(id, out var tracker))
                 {
-                    value.OnErrorLoadingTargetsInternal(error);
+                    tracker.OnErrorLoadingTargetsInternal(error);
                 }
                 else
                 {
@@ -415,9 +415,9 @@ namespace Belledex
         {
             Instance.AddToQueue(delegate
             {
-                if (Instance._trackers.TryGetValue(id, out var value))
+                if (Instance._trackers.TryGetValue(id, out var tracker))
                 {
-                    value.OnTargetsLoadedInternal();
+                    tracker.OnTargetsLoadedInternal();
                 }
                 else
                 {
@@ -433,9 +433,9 @@ namespace Belledex
             Instance.AddToQueue(delegate
             {
                 Instance.PrintError("Error Loading Object Tracker", error);
-                if (Instance._trackers.TryGetValue(id, out var value))
+                if (Instance._trackers.TryGetValue(id, out var tracker))
                 {
-                    value.OnErrorLoadingTargetsInternal(error);
+                    tracker.OnErrorLoadingTargetsInternal(error);
                 }
                 else
                 {
@@ -528,7 +528,7 @@ namespace Belledex
 
         private delegate void NativeToManagedCallback_CloudRecognitionServiceResponseFailed(long identifier, int errorCount, IntPtr errorData);
 
-        private delegate void NativeToManagedCallback_CloudRecognitionServiceResponseInterruption(long identifier_, double suggestedInterval_);
+        private delegate void NativeToManagedCallback_CloudRecognitionServiceResponseInterruption(long identifier, double suggestedInterval);
 
         private delegate void NativeToManagedCallback_CloudRecognitionServiceResponseSuccessful(long identifier, int recognized, string name, int rating, string metadata);
 

@@ -350,7 +350,7 @@ namespace Belledex
         {
             // Zero matches IsCaptureAutoFocusRestrictionSupported returning false, so callers
             // always see no restriction.
-            return (int)0; // PlatformCameraAutoFocusRange_None
+            return (int)CaptureAutoFocusRestriction.None;
         }
 
         void IPlatformBridge.SetCaptureAutoFocusRestriction(int newAutoFocusRestriction) //do nothing

@@ -33,7 +33,7 @@ namespace Belledex
         /// native side must declare them as 4-byte values.
         /// </summary>
         [System.Runtime.InteropServices.DllImport(_dllName, CallingConvention = System.Runtime.InteropServices.CallingConvention.StdCall)]
-        private static extern void UnityBelledexBindings_StartBelledexNativeSDK(int arBridge, bool loggingEnabled_, int loggingLevel_);
+        private static extern void UnityBelledexBindings_StartBelledexNativeSDK(int arBridge, bool loggingEnabled, int loggingLevel);
 
         [System.Runtime.InteropServices.DllImport(_dllName, CallingConvention = System.Runtime.InteropServices.CallingConvention.StdCall)]
         private static extern void UnityBelledexBindings_StopBelledexNativeSDK();
@@ -191,9 +191,9 @@ namespace Belledex
         /// The enum crosses as its underlying int, so ArBridge values must keep the numbering the
         /// native side expects.
         /// </summary>
-        void ISyteTec.StartBelledexNativeSDK(ArBridge arBridge, bool loggingEnabled_, int loggingLevel_)
+        void ISyteTec.StartBelledexNativeSDK(ArBridge arBridge, bool loggingEnabled, int loggingLevel)
         {
-            UnityBelledexBindings_StartBelledexNativeSDK((int)arBridge, loggingEnabled_, loggingLevel_);
+            UnityBelledexBindings_StartBelledexNativeSDK((int)arBridge, loggingEnabled, loggingLevel);
         }
 
         void ISyteTec.StopBelledexNativeSDK()

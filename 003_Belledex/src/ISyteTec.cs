@@ -12,7 +12,7 @@ namespace Belledex
 
         void InstantiateBelledexNativeSDK(string licenseKey, IntPtr platformComponent, IntPtr sdkMutex);
 
-        void StartBelledexNativeSDK(ArBridge arBridge, bool loggingEnabled_, int loggingLevel_);
+        void StartBelledexNativeSDK(ArBridge arBridge, bool loggingEnabled, int loggingLevel);
 
         void StopBelledexNativeSDK();
 

@@ -1,8 +1,8 @@
 /*
  * Stand-in for the phone's native library libUnityAndroidBridge.so (the AR engine, the camera, the
  * renderer and the link to the cloud recognition server), which can't be had here. It exports
- * every UnityAndroidBindings_* and UnityBelledexBindings_* function that 002_Belledex declares and
- * does their work plainly, from its input:
+ * every UnityAndroidBindings_* and UnityBelledexBindings_* function that AndroidPlatformBridge and
+ * AndroidSyteTec declare and does their work plainly, from its input:
  *
  * - The camera films a scene text file that the host names with StandIn_LoadScene (the one
  *   export of its own). One statement a line, '#' starts a comment:

@@ -421,23 +421,23 @@ namespace Belledex
 
             if ( _pixels != null && !_sdk.PluginManager.HasPluginsWithInputModule() )
             {
-                GCHandle h = new GCHandle();
+                GCHandle handle = new GCHandle();
                 try
                 {
                     // The array is pinned so the pointer stays valid while the native call reads
                     // it. It is freed right after, so native code must not keep the pointer.
-                    h = GCHandle.Alloc( _pixels, GCHandleType.Pinned );
-                    IntPtr ptr = h.AddrOfPinnedObject();
+                    handle = GCHandle.Alloc( _pixels, GCHandleType.Pinned );
+                    IntPtr ptr = handle.AddrOfPinnedObject();
                     // Pre-incrementing makes the first frame index 1. The ring buffer stores the
                     // texture under the same index, so the render side can look it up by frame id.
                     BelledexSDK.PlatformBridge.NotifyNewInputFrame( ++_frameIndex, ptr );
                 } finally
                 {
-                    // Alloc may throw before h is assigned, and the default check avoids freeing a
+                    // Alloc may throw before handle is assigned, and the default check avoids freeing a
                     // handle that was never allocated.
-                    if ( h != default(GCHandle) )
+                    if ( handle != default(GCHandle) )
                     {
-                        h.Free();
+                        handle.Free();
                     }
                 }
             }
@@ -543,20 +543,20 @@ namespace Belledex
             // copy the plugin image to the simple byte array
             Marshal.Copy( cameraFrame.ColorData[0].Data, _bytes, 0, numPixels * 4 );
 
-            GCHandle h = new GCHandle();
+            GCHandle handle = new GCHandle();
 
             try
             {
-                h = GCHandle.Alloc( _pixels, GCHandleType.Pinned );
-                IntPtr ptr = h.AddrOfPinnedObject();
+                handle = GCHandle.Alloc( _pixels, GCHandleType.Pinned );
+                IntPtr ptr = handle.AddrOfPinnedObject();
                 // Color32 is four bytes in RGBA order, so the raw bytes fill the pinned pixel
                 // array at four bytes per pixel.
                 Marshal.Copy( _bytes, 0, ptr, numPixels * 4 );
             } finally
             {
-                if ( h != default(GCHandle) )
+                if ( handle != default(GCHandle) )
                 {
-                    h.Free();
+                    handle.Free();
                 }
             }
 
